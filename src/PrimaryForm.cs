@@ -1505,6 +1505,15 @@ namespace LotExpander
       get { return SelfRelationsAreValid.Checked; }
     }
 
+    /// <summary>
+    /// "Removed: " on a removal run, else empty; the checkers start each line of a removed item
+    /// with it.
+    /// </summary>
+    public string Fixed
+    {
+      get { return sFixed; }
+    }
+
     private System.ComponentModel.IContainer components = null;
     private System.Windows.Forms.Label Title;
     private System.Windows.Forms.ListBox Liste;
