@@ -474,18 +474,6 @@ namespace LotExpander
                 SimPe.Packages.GeneratableFile NBPackage =
                   SimPe.Packages.GeneratableFile.LoadFromFile(strNBPackPaths[0]);
 
-                if (arTags.Count > 0) // make a separation between users
-                {
-                  Liste.Items.Add("");
-                  arTags.Add("");
-                }
-                Liste.Items.Add(strEAFolder+":");
-                arTags.Add("");
-                // Liste.Items and arTags stay index-aligned: a blank separator maps to "", the
-                // folder label maps to "", and the indented name line below it maps to the package
-                // path that ConfirmationScreen loads.
-                arTags.Add(strNBPackPaths[0]);
-
                 // The Catalog Description (CTSS) holds the neighborhood name
                 SimPe.Interfaces.Files.IPackedFileDescriptor pfd =
                   NBPackage.FindFile(0x43545353, 0x00000000, UInt32.MaxValue, 1);
@@ -503,6 +491,18 @@ namespace LotExpander
                 // skips it, so a neighborhood name with a colon would otherwise be unselectable.
                 sheetRks = sheetRks.Replace(":", ";");
 
+                // The folder's lines are added only now that its name was read, so that
+                // Liste.Items and arTags stay index-aligned: a blank separator maps to "", the
+                // folder label maps to "", and the indented name line below it maps to the package
+                // path that ConfirmationScreen loads.
+                if (arTags.Count > 0) // make a separation between users
+                {
+                  Liste.Items.Add("");
+                  arTags.Add("");
+                }
+                Liste.Items.Add(strEAFolder+":");
+                arTags.Add("");
+                arTags.Add(strNBPackPaths[0]);
                 Liste.Items.Add("    " + sheetRks);
               }
               catch { }
