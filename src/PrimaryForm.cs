@@ -798,6 +798,7 @@ namespace LotExpander
 
       // Initialize these values
       bUserFileErrors = false;
+      bHoodFileChanged = false;
       // Reset for each run; carries the "Removed: " prefix only on a removal run.
       sFixed = (bRemoveUnknown) ? "Removed: " : "";
 
