@@ -14,7 +14,7 @@ namespace NeighborhoodChecker.Tests
   /// </summary>
   public class CheckerTests : IDisposable
   {
-    string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    string folder = NewFolder();
     string package;
     byte[] original;
 

@@ -15,7 +15,7 @@ namespace NeighborhoodChecker.Tests
   /// </summary>
   public class FormTests : IDisposable
   {
-    string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    string folder = NewFolder();
     PrimaryForm form;
 
     public void Dispose()
@@ -25,15 +25,13 @@ namespace NeighborhoodChecker.Tests
     }
 
     /// <summary>
-    /// Points the game's registry entry, in a registry of the test's own, at folder (GetPath
+    /// Points the game's registry entry at folder (GetPath
     /// combines an absolute DisplayName to itself), and opens the neighborhood list.
     /// </summary>
     void ListNeighborhoods()
     {
-      Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "hoodchecker-registry"));
       Registry.LocalMachine.CreateSubKey(@"Software\EA Games\The Sims 2").SetValue("DisplayName", folder);
-      form = new PrimaryForm();
-      form.Show();
+      form = Open();
       Click(form, "NextButton");
     }
 
@@ -41,8 +39,7 @@ namespace NeighborhoodChecker.Tests
     public void StartShowsTheNewestPackAndBackCloses()
     {
       Directory.CreateDirectory(folder);
-      form = new PrimaryForm();
-      form.Show();
+      form = Open();
       Assert.Equal("HoodChecker", Get<Label>(form, "Title").Text);
       Assert.Contains("The Sims™ 2 Mansion and Garden Stuff", Get<TextBox>(form, "Explanation").Text);
       Click(form, "BackButton");
@@ -76,8 +73,7 @@ namespace NeighborhoodChecker.Tests
       Make(folder);
       string lot = Path.Combine(folder, "N001", "N001_Lot5.package");
       File.WriteAllBytes(lot, Package());
-      form = new PrimaryForm();
-      form.Show();
+      form = Open();
       Call(form, "NeighborhoodScreen");
       Answer("Open", lot);
       Click(form, "AdvancedButton");
@@ -106,8 +102,7 @@ namespace NeighborhoodChecker.Tests
       form.Close();
       Assert.True(File.Exists(setting));
 
-      form = new PrimaryForm();
-      form.Show();
+      form = Open();
       form.NBPack = SimPe.Packages.GeneratableFile.LoadFromFile(package);
       Call(form, "ConfirmationScreen");
       Answer("Yes");

@@ -19,6 +19,23 @@ namespace NeighborhoodChecker.Tests
     public const uint FAMT = 0x8C870743, SREL = 0xCC364C2A, SWAF = 0xCD95548E, NGBH = 0x4E474248;
     public const string Ann = "0x0001 Ann Smith", Bob = "0x0002 Bob Smith";
 
+    /// <summary>
+    /// The tests' registry entries go to a registry of their own, never to the machine's.
+    /// </summary>
+    static TestHood()
+    {
+      Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH",
+                                         Path.Combine(Path.GetTempPath(), "hoodchecker-registry"));
+    }
+
+    /// <summary>
+    /// A new folder name in the temporary folder.
+    /// </summary>
+    public static string NewFolder()
+    {
+      return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    }
+
     static byte[] Bytes(Action<BinaryWriter> write)
     {
       MemoryStream ms = new MemoryStream();
@@ -288,13 +305,23 @@ namespace NeighborhoodChecker.Tests
     }
 
     /// <summary>
+    /// A new PrimaryForm, shown, once its Load and Shown events are handled.
+    /// </summary>
+    public static PrimaryForm Open()
+    {
+      PrimaryForm form = new PrimaryForm();
+      form.Show();
+      Application.DoEvents();
+      return form;
+    }
+
+    /// <summary>
     /// Opens the package in a new form and runs the checkers as Check, or as Remove after
     /// answering Yes to the warning; options sets the specification screen's boxes.
     /// </summary>
     public static PrimaryForm Run(string package, bool bRemove, Action<PrimaryForm> options = null)
     {
-      PrimaryForm form = new PrimaryForm();
-      form.Show();
+      PrimaryForm form = Open();
       form.NBPack = SimPe.Packages.GeneratableFile.LoadFromFile(package);
       Call(form, "ConfirmationScreen");
       if (bRemove)
