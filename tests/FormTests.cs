@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
 using LotExpander;
@@ -127,6 +128,18 @@ namespace NeighborhoodChecker.Tests
       Click(form, "NextButton");
       Assert.Equal(original, File.ReadAllBytes(Path.ChangeExtension(package, ".bkp")));
       Assert.Equal(removed, File.ReadAllBytes(package));
+    }
+
+    [Fact]
+    public void NeighborhoodOfANewerGameIsNotCheckedOnNo()
+    {
+      string package = Make(folder);
+      Encoding latin1 = Encoding.GetEncoding("iso-8859-1");
+      File.WriteAllBytes(package, latin1.GetBytes(latin1.GetString(File.ReadAllBytes(package))
+                                                        .Replace("The Sims 2", "The Sims 9")));
+      form = Run(package, false, f => Answer("No"));
+      Assert.Equal("Check stopped", Get<Label>(form, "Title").Text);
+      Assert.Empty(Lines(form));
     }
 
     [Fact]
