@@ -1,8 +1,7 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Text;
 using System.Drawing;
+using System.Text;
 using System.Windows.Forms;
 using LotExpander;
 using Microsoft.Win32;
@@ -25,17 +24,6 @@ namespace NeighborhoodChecker.Tests
       Directory.Delete(folder, true);
     }
 
-    /// <summary>
-    /// Points the game's registry entry at folder (GetPath
-    /// combines an absolute DisplayName to itself), and opens the neighborhood list.
-    /// </summary>
-    void ListNeighborhoods()
-    {
-      Registry.LocalMachine.CreateSubKey(@"Software\EA Games\The Sims 2").SetValue("DisplayName", folder);
-      form = Open();
-      Click(form, "NextButton");
-    }
-
     [Fact]
     public void StartShowsTheNewestPackAndBackCloses()
     {
@@ -54,7 +42,10 @@ namespace NeighborhoodChecker.Tests
       Make(hoods);
       Directory.CreateDirectory(Path.Combine(hoods, "A000")); // no name to read
       File.WriteAllBytes(Path.Combine(hoods, "A000", "A000_Neighborhood.package"), Package());
-      ListNeighborhoods();
+      // The game's registry entry points at folder: GetPath combines an absolute DisplayName to itself.
+      Registry.LocalMachine.CreateSubKey(@"Software\EA Games\The Sims 2").SetValue("DisplayName", folder);
+      form = Open();
+      Click(form, "NextButton");
       Assert.Equal(new[] { "N001:", "    Pleasantview" }, Lines(form));
       Assert.Equal(1, Get<ListBox>(form, "Liste").SelectedIndex);
 
