@@ -3,13 +3,10 @@
 namespace SimPe.Interfaces.Files
 {
   /// <summary>
-  /// Names one resource of a package by its type, group, instance and second instance.
+  /// Names one resource of a package; its callers read only the instance.
   /// </summary>
   public interface IPackedFileDescriptor
   {
-    uint Type { get; }
-    uint SubType { get; }
-    uint Group { get; }
     uint Instance { get; }
   }
 
