@@ -487,6 +487,7 @@ namespace LotExpander
                 byte[] rks = new byte[i2];
                 System.Array.Copy(pf.UncompressedData, 69, rks, 0, i2);
                 string sheetRks = SimPe.Helper.ToString(rks);
+                NBPackage.Close();
                 // Liste_SelectedIndexChanged treats any item containing ':' as a folder label and
                 // skips it, so a neighborhood name with a colon would otherwise be unselectable.
                 sheetRks = sheetRks.Replace(":", ";");
