@@ -694,6 +694,7 @@ namespace LotExpander
           if (System.IO.File.Exists(s))
           {
             NHPack = SimPe.Packages.GeneratableFile.LoadFromFile(s);
+            NBPack.Close();
             NBPack = NHPack;
           }
           else
