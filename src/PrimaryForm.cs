@@ -1454,7 +1454,7 @@ namespace LotExpander
           {
             if (!System.IO.File.Exists(sBackupConfigFile)) // already saved true
             {
-              System.IO.File.Create(sBackupConfigFile);
+              System.IO.File.Create(sBackupConfigFile).Close();
             }
           }
         }
