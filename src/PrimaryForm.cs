@@ -482,15 +482,15 @@ namespace LotExpander
                 // The name is read as the bytes from offset 69 up to the first zero byte; reading
                 // past the end of the data throws, and the catch below moves on to the next
                 // folder.
-                int i2=0; 
-                while (pf.UncompressedData[69+i2] != '\0') i2++;
-                byte[] rks = new byte[i2];
-                System.Array.Copy(pf.UncompressedData, 69, rks, 0, i2);
-                string sheetRks = SimPe.Helper.ToString(rks);
+                int iNameLength=0; 
+                while (pf.UncompressedData[69+iNameLength] != '\0') iNameLength++;
+                byte[] nameBytes = new byte[iNameLength];
+                System.Array.Copy(pf.UncompressedData, 69, nameBytes, 0, iNameLength);
+                string sHoodName = SimPe.Helper.ToString(nameBytes);
                 NBPackage.Close();
                 // Liste_SelectedIndexChanged treats any item containing ':' as a folder label and
                 // skips it, so a neighborhood name with a colon would otherwise be unselectable.
-                sheetRks = sheetRks.Replace(":", ";");
+                sHoodName = sHoodName.Replace(":", ";");
 
                 // The folder's lines are added only now that its name was read, so that
                 // Liste.Items and arTags stay index-aligned: a blank separator maps to "", the
@@ -504,7 +504,7 @@ namespace LotExpander
                 Liste.Items.Add(strEAFolder+":");
                 arTags.Add("");
                 arTags.Add(strNBPackPaths[0]);
-                Liste.Items.Add("    " + sheetRks);
+                Liste.Items.Add("    " + sHoodName);
               }
               catch { }
             }
@@ -711,16 +711,16 @@ namespace LotExpander
           NBPack.FindFile(0x43545353, 0x00000000, UInt32.MaxValue, 1);
         SimPe.Interfaces.Files.IPackedFile pf =
           NBPack.Read(pfd);
-        int i2=0; 
-        while (pf.UncompressedData[69+i2] != '\0') i2++;
-        byte[] rks = new byte[i2];
-        System.Array.Copy(pf.UncompressedData, 69, rks, 0, i2);
-        string sheetRks = SimPe.Helper.ToString(rks);
-        sheetRks.Replace(":", ";");
+        int iNameLength=0; 
+        while (pf.UncompressedData[69+iNameLength] != '\0') iNameLength++;
+        byte[] nameBytes = new byte[iNameLength];
+        System.Array.Copy(pf.UncompressedData, 69, nameBytes, 0, iNameLength);
+        string sHoodName = SimPe.Helper.ToString(nameBytes);
+        sHoodName.Replace(":", ";");
         // The next Browse starts in this neighborhood's folder.
         openFileDialog1.InitialDirectory = Path.GetDirectoryName(NBPack.FileName);
 
-        Title.Text = sheetRks;
+        Title.Text = sHoodName;
         Explanation.Text = RME.GetString("ConfirmExpl");
         Explanation.Visible = true;
         Liste.Visible = false;
