@@ -1100,9 +1100,9 @@ namespace LotExpander
 
       R_STR GetNames = new R_STR(UserFile, pfd);
 
-      string UniqueName = GetNames.FindString(0);
-      string ReplName = GetNames.FindString(2);
-      sim_name = string.Format("{0} {1}",UniqueName,ReplName);
+      string FirstName = GetNames.FindString(0);
+      string Surname = GetNames.FindString(2);
+      sim_name = string.Format("{0} {1}",FirstName,Surname);
 
       return sim_name;
     } // FindSimName()
