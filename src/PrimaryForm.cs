@@ -426,7 +426,7 @@ namespace LotExpander
         NBPack = null;
       }
 
-      Tag = Screen_Initial;
+      Tag = 0;
     
       // Pick up and display neighborhoods
       string sTopPath = GetPath();
